@@ -41,8 +41,8 @@ internal sealed class EmbeddedStrings
 		{
 			entries = new Dictionary<int, string>();
 			// The resource name is decoded with key 0, and the resource stream goes through
-			// tjvih.jglfc before it is read.
-			MemoryStream memoryStream = tjvih.jglfc(IntrospectionExtensions.GetTypeInfo(typeof(Table)).Assembly.GetManifestResourceStream(nameDecoder(0)));
+			// ResourceStream.ToMemoryStream before it is read.
+			MemoryStream memoryStream = ResourceStream.ToMemoryStream(IntrospectionExtensions.GetTypeInfo(typeof(Table)).Assembly.GetManifestResourceStream(nameDecoder(0)));
 			long length = memoryStream.Length;
 			BinaryReader binaryReader = new BinaryReader(memoryStream);
 			// Entries run back to back until the end of the stream, each a length-prefixed string.

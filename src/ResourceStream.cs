@@ -1,9 +1,9 @@
 using System.IO;
 
 // Hands the resource stream on as a MemoryStream without decoding it.
-internal sealed class tjvih
+internal sealed class ResourceStream
 {
-	internal static MemoryStream jglfc(Stream stream)
+	internal static MemoryStream ToMemoryStream(Stream stream)
 	{
 		MemoryStream memoryStream = new MemoryStream();
 		stream.CopyTo(memoryStream);
