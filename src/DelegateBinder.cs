@@ -7,7 +7,7 @@ internal class DelegateBinder
 
 	static DelegateBinder()
 	{
-		module = IntrospectionExtensions.GetTypeInfo(typeof(DelegateBinder)).Assembly.ManifestModule;
+		module = typeof(DelegateBinder).Assembly.ManifestModule;
 	}
 
 	public static void Bind(int typeToken, int methodToken)

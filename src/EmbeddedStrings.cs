@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 
 internal sealed class EmbeddedStrings
 {
@@ -42,7 +41,7 @@ internal sealed class EmbeddedStrings
 			entries = new Dictionary<int, string>();
 			// The resource name is decoded with key 0, and the resource stream goes through
 			// ResourceStream.ToMemoryStream before it is read.
-			MemoryStream memoryStream = ResourceStream.ToMemoryStream(IntrospectionExtensions.GetTypeInfo(typeof(Table)).Assembly.GetManifestResourceStream(nameDecoder(0)));
+			MemoryStream memoryStream = ResourceStream.ToMemoryStream(typeof(Table).Assembly.GetManifestResourceStream(nameDecoder(0)));
 			long length = memoryStream.Length;
 			BinaryReader binaryReader = new BinaryReader(memoryStream);
 			// Entries run back to back until the end of the stream, each a length-prefixed string.
