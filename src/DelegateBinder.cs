@@ -29,8 +29,4 @@ internal class DelegateBinder
 		Delegate value = Delegate.CreateDelegate(type, methodInfo);
 		fieldInfo.SetValue(null, value);
 	}
-
-	public DelegateBinder()
-	{
-	}
 }

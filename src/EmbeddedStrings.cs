@@ -18,10 +18,6 @@ internal sealed class EmbeddedStrings
 		return new string(array);
 	}
 
-	public EmbeddedStrings()
-	{
-	}
-
 	private sealed class Table
 	{
 		private static readonly NameDecoder nameDecoder;
