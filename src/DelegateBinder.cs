@@ -26,7 +26,6 @@ internal class DelegateBinder
 		MethodInfo methodInfo = (MethodInfo)module.ResolveMethod(methodToken);
 		// The delegate is stored in the first static field that the resolved type reports.
 		FieldInfo fieldInfo = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)[0];
-		Delegate value = Delegate.CreateDelegate(type, methodInfo);
-		fieldInfo.SetValue(null, value);
+		fieldInfo.SetValue(null, Delegate.CreateDelegate(type, methodInfo));
 	}
 }

@@ -10,12 +10,12 @@ internal sealed class EmbeddedStrings
 
 	public static string DecodeResourceName(int key)
 	{
-		char[] array = "\u001F=\u0019>#".ToCharArray();
-		for (int num = array.Length - 1; num >= 0; num--)
+		char[] chars = "\u001F=\u0019>#".ToCharArray();
+		for (int i = chars.Length - 1; i >= 0; i--)
 		{
-			array[num] = (char)(array[num] ^ 0x73 ^ key);
+			chars[i] = (char)(chars[i] ^ 0x73 ^ key);
 		}
-		return new string(array);
+		return new string(chars);
 	}
 
 	private sealed class Table
@@ -28,7 +28,7 @@ internal sealed class EmbeddedStrings
 
 		static Table()
 		{
-			nameDecoder = new NameDecoder(DecodeResourceName);
+			nameDecoder = DecodeResourceName;
 			Instance = new Table();
 		}
 
